@@ -50,7 +50,7 @@ public class Drive : MonoBehaviour {
         {
             Menu.state = 4;
 
-            if (level == 5 && PlayerPrefs.GetInt("Level6", 0) == 0)
+            if (level == 5 && PlayerPrefs.GetInt("level6", 0) == 0)
             {
                 GiftizBinding.missionComplete();
             }
