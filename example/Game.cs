@@ -91,7 +91,7 @@ public static class Game {
 		Application.LoadLevel("Menu");
 		Engine.Frame(dt);
 		Console.WriteLine(commands);
-		for (var line = "wait 0"; !Engine.quit && line != null; line = Console.ReadLine()) {
+		for (var line = "wait 0"; line != null; line = Engine.quit ? null : Console.ReadLine()) {
 			try {
 				Command(line.Trim());
 			} catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException) {
