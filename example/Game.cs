@@ -25,15 +25,15 @@ public static class Game {
 				Trigger("finish", finish);
 			};
 		}
-		var car = Part("car", 0);
+		var car = Part("car", 0, 0);
 		car.AddComponent<Drive>();
 		var body = car.AddComponent<Rigidbody>();
 		body.drag = 0.5f;
 		body.angularDrag = 0.05f;
 		car.AddComponent<MeshCollider>();
 		car.AddComponent<AudioSource>();
-		Part("wheel", -1).transform.parent = car.transform;
-		Part("wheel", 1).transform.parent = car.transform;
+		Part("wheel", -1, -0.5f).transform.parent = car.transform;
+		Part("wheel", 1, -0.5f).transform.parent = car.transform;
 		Engine.Prefab(car);
 		foreach (var name in new[] { "car1", "car2", "car3", "car4", "coinSound", "adMob", "adBuddiz" }) {
 			Engine.Prefab(new GameObject(name));
@@ -47,9 +47,9 @@ public static class Game {
 		return obj;
 	}
 
-	static GameObject Part(string name, float x) {
+	static GameObject Part(string name, float x, float y) {
 		var part = new GameObject(name);
-		part.transform.localPosition = new Vector3(x, x == 0 ? 0 : -0.5f, 0);
+		part.transform.localPosition = new Vector3(x, y, 0);
 		part.AddComponent<MeshFilter>().mesh = new Mesh { vertices = new[] { new Vector3(0, 0, 0), new Vector3(1, 0, 0), new Vector3(0, 1, 0) }, triangles = new[] { 0, 1, 2 } };
 		part.AddComponent<Renderer>();
 		return part;
