@@ -337,5 +337,6 @@ public class GameTests {
 		Assert.Equal(new float[] { 8, 12, 10, 10, 10, 8, 12, 10, 10, 10 }, Engine.drawn.Select(d => d.rect.x));
 		Assert.Equal(new float[] { 10, 10, 8, 12, 10, 10, 10, 8, 12, 10 }, Engine.drawn.Select(d => d.rect.y));
 		Assert.Equal(new[] { blue, blue, blue, blue, red, blue, blue, blue, blue, green }, Engine.drawn.Select(d => d.color));
+		Assert.Equal(red, style.normal.textColor);
 	}
 }

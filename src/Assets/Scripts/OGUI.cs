@@ -26,6 +26,7 @@ public class OGUI
 	public static void DrawOutline(Rect position, string text, GUIStyle style, Color outColor, Color inColor)
 	{
 		var oldStyle = style;
+		var oldColor = style.normal.textColor;
 		style.normal.textColor = outColor;
 		position.x-=2;
 		GUI.Label(position, text, style);
@@ -40,6 +41,7 @@ public class OGUI
 
 		style.normal.textColor = inColor;
 		GUI.Label(position, text, style);
+		style.normal.textColor = oldColor;
 		style = oldStyle;
 	}
 }
