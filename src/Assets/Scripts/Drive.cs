@@ -48,7 +48,7 @@ public class Drive : MonoBehaviour {
 
         if (other.CompareTag("finish"))
         {
-            Menu.state = 4;
+            Menu.state = Menu.STATE_WIN;
 
             if (level == 5 && PlayerPrefs.GetInt("level6", 0) == 0)
             {
@@ -69,7 +69,7 @@ public class Drive : MonoBehaviour {
 
         if (GUI.Button(new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.height * 0.15f, Screen.height * 0.15f), backTexture, GUIStyle.none))
         {
-            Menu.state = 2;
+            Menu.state = Menu.STATE_LEVEL;
             Application.LoadLevel("Menu");
         }
 		GUI.Button (new Rect (Screen.width*0.95f-Screen.height*0.15f, Screen.height*0.8f, Screen.height*0.15f, Screen.height*0.15f), playTexture, GUIStyle.none);
@@ -102,7 +102,7 @@ public class Drive : MonoBehaviour {
 	void Update () {
         if (Input.GetKeyDown(KeyCode.Escape))
         {
-            Menu.state = 2;
+            Menu.state = Menu.STATE_LEVEL;
             Application.LoadLevel("Menu");
         }
         if (!goSkin)
@@ -141,7 +141,7 @@ public class Drive : MonoBehaviour {
         {
             if (Mathf.Abs(speed) < 1)
             {
-                Menu.state = 3;
+                Menu.state = Menu.STATE_LOSE;
 				if (Menu.analytics != null) {
 					Menu.analytics.Event("Level", "Lost", "Level nr. "+level, level);
 				}
@@ -157,7 +157,7 @@ public class Drive : MonoBehaviour {
 
         if (transform.position.y < -12)
         {
-            Menu.state = 3;
+            Menu.state = Menu.STATE_LOSE;
 			if (Menu.analytics != null) {
 				Menu.analytics.Event("Level", "Lost", "Level nr. "+level, level);
 			}

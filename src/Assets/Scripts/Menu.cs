@@ -120,25 +120,25 @@ public class Menu : MonoBehaviour {
     {
         Drive.car = carNr;
         analytics.Event("Action", "Picked car", "Car nr. " + carNr, carNr);
-        state = 2;
+        state = STATE_LEVEL;
     }
 
     private void OnGUI()
     {
         switch (state)
         {
-            case 0:
+            case STATE_MAIN:
                 GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), mainMenu);
                 if (GUI.Button(new Rect(Screen.width / 2 - Screen.width * 0.2f, Screen.height * 0.3f, Screen.width * 0.4f, Screen.height * 0.2f), "", GUIStyle.none))
                 {
-                    state = 1;
+                    state = STATE_CAR;
                 }
                 if (GUI.Button(new Rect(Screen.width / 2 - Screen.width * 0.2f, Screen.height * 0.5f, Screen.width * 0.4f, Screen.height * 0.2f), "", GUIStyle.none))
                 {
                     Application.Quit();
                 }
                 break;
-            case 1:
+            case STATE_CAR:
                 GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), selectCar);
                 if (GUI.Button(new Rect(Screen.width / 2 - Screen.width * 0.28f, Screen.height * 0.255f, Screen.width * 0.25f, Screen.height * 0.23f), "", GUIStyle.none))
                 {
@@ -160,10 +160,10 @@ public class Menu : MonoBehaviour {
 
                 if (GUI.Button(new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.height * 0.15f, Screen.height * 0.15f), backTexture, GUIStyle.none))
                 {
-                    state = 0;
+                    state = STATE_MAIN;
                 }
                 break;
-            case 2:
+            case STATE_LEVEL:
                 GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), selectLevel);
                 var width = Screen.width*0.18f;
                 var height = Screen.height*0.15f;
@@ -192,10 +192,10 @@ public class Menu : MonoBehaviour {
 
                 if (GUI.Button(new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.height * 0.15f, Screen.height * 0.15f), backTexture, GUIStyle.none))
                 {
-                    state = 1;
+                    state = STATE_CAR;
                 }
                 break;
-            case 3:
+            case STATE_LOSE:
                 if (!shown && cooldown <= 0)
                 {
                     count++;
@@ -212,11 +212,11 @@ public class Menu : MonoBehaviour {
                 }
                 if (GUI.Button(new Rect(Screen.width*0.05f, Screen.height*0.05f, Screen.height*0.15f, Screen.height*0.15f), backTexture, GUIStyle.none))
                 {
-                    state = 2;
+                    state = STATE_LEVEL;
                 }
                 results();
                 break;
-            case 4:
+            case STATE_WIN:
                 if (!shown && cooldown <= 0)
                 {
                     count++;
@@ -236,7 +236,7 @@ public class Menu : MonoBehaviour {
                 {
                     if (Drive.level == 12)
                     {
-                        state = 2;
+                        state = STATE_LEVEL;
                     }
                     else
                     {
@@ -250,7 +250,7 @@ public class Menu : MonoBehaviour {
                 }
                 if (GUI.Button(new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.height * 0.15f, Screen.height * 0.15f), backTexture, GUIStyle.none))
                 {
-                    state = 2;
+                    state = STATE_LEVEL;
                 }
                 break;
         }
@@ -317,17 +317,17 @@ public class Menu : MonoBehaviour {
 	    }
 	    if (Input.GetKeyDown(KeyCode.Escape))
         {
-            if (state == 3 || state == 4)
+            if (state == STATE_LOSE || state == STATE_WIN)
             {
-                state = 2;
+                state = STATE_LEVEL;
             }
-            else if (state == 2)
+            else if (state == STATE_LEVEL)
             {
-                state = 1;
+                state = STATE_CAR;
             }
-            else if (state == 1)
+            else if (state == STATE_CAR)
             {
-                state = 0;
+                state = STATE_MAIN;
             }
             else
             {
