@@ -227,6 +227,10 @@ public static class Screen {
 	public static bool autorotateToLandscapeLeft, autorotateToLandscapeRight, autorotateToPortrait, autorotateToPortraitUpsideDown;
 }
 
+public static class SleepTimeout {
+	public const int NeverSleep = -1;
+}
+
 public static class Time {
 	public static float deltaTime;
 }

@@ -64,7 +64,7 @@ public class Drive : MonoBehaviour {
     }
 
     private void OnGUI() {
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         useGUILayout = false;
 
         if (GUI.Button(new Rect(Screen.width * 0.05f, Screen.height * 0.05f, Screen.height * 0.15f, Screen.height * 0.15f), backTexture, GUIStyle.none))

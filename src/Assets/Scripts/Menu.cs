@@ -67,7 +67,7 @@ public class Menu : MonoBehaviour {
         Screen.autorotateToLandscapeRight = true;
         Screen.autorotateToPortrait = false;
         Screen.autorotateToPortraitUpsideDown = false;
-        Screen.sleepTimeout = -1;
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
 
 		if (analytics == null) {
 			analytics = new Client ("UA-XXXXXXXX-X", clientId, "Fun Kid Racing", "1.0");
