@@ -176,12 +176,12 @@ public class Menu : MonoBehaviour {
                     {
                         GUI.DrawTexture(rect, btnTexture);
                         var level = (i-1)*4 + j;
-                        if (GUI.Button(rect, (levelsUnlocked[level]) ? ((i - 1) * 4 + j).ToString() : "Locked", btnStyle))
+                        if (GUI.Button(rect, (levelsUnlocked[level]) ? level.ToString() : "Locked", btnStyle))
                         {
                             if (levelsUnlocked[level])
                             {
-                                Drive.level = (i - 1) * 4 + j;
-                                Application.LoadLevel("Level" + ((i - 1) * 4 + j));
+                                Drive.level = level;
+                                Application.LoadLevel("Level" + level);
                             }
                         }
                         rect.x += width + sep;
