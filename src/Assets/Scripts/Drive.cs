@@ -16,7 +16,7 @@ public class Drive : MonoBehaviour {
 
     private Texture backTexture;
     private Texture playTexture;
-    private float oldMagnitutde;
+    private float oldMagnitude;
     public static bool childrenMergeDone;
     private float shakeCooldown;
 	
@@ -166,13 +166,13 @@ public class Drive : MonoBehaviour {
         }
 
 
-        var magnitutde = Mathf.Abs(oldMagnitutde - rigidbody.velocity.magnitude);
-        if (magnitutde > 8)
+        var magnitudeChange = Mathf.Abs(oldMagnitude - rigidbody.velocity.magnitude);
+        if (magnitudeChange > 8)
         {
             shakeScreen();
         }
 
-	    oldMagnitutde = rigidbody.velocity.magnitude;
+	    oldMagnitude = rigidbody.velocity.magnitude;
 
 	    if (shakeCooldown > 0)
 	    {
