@@ -111,7 +111,7 @@ public class Drive : MonoBehaviour {
             if (children == null) children = gameObject.AddComponent<CombineChildren>();
             if (children.done)
             {
-                goSkin = (GameObject) Instantiate((GameObject) Resources.Load("car" + car));
+                goSkin = (GameObject) Instantiate(Resources.Load("car" + car));
                 goSkin.transform.parent = transform;
                 goSkin.transform.localPosition = new Vector3(0, 0.2f, -1f);
                 ((MeshCollider) collider).sharedMesh = GetComponent<MeshFilter>().mesh;
