@@ -14,7 +14,7 @@ public class GameTests {
 		Engine.prefs.Clear();
 		Engine.quit = false;
 		GiftizBinding.giftizButtonState = GiftizBinding.GiftizButtonState.Available;
-		Menu.state = 0;
+		Menu.state = Menu.STATE_MAIN;
 		Drive.level = Drive.car = 1;
 		Game.Register();
 		Console.SetOut(output);
@@ -44,48 +44,48 @@ public class GameTests {
 		Load("Menu");
 		Assert.Contains("Start window", Shown);
 		Play("click 400 190");
-		Assert.Equal(1, Menu.state);
-		Menu.state = 0;
+		Assert.Equal(Menu.STATE_CAR, Menu.state);
+		Menu.state = Menu.STATE_MAIN;
 		Play("click 400 290");
 		Assert.True(Engine.quit);
 	}
 
 	[Fact]
 	public void PickingCarThreeOpensLevelSelectionAndBackReturns() {
-		Menu.state = 1;
+		Menu.state = Menu.STATE_CAR;
 		Load("Menu");
 		Play("click 250 320");
 		Assert.Equal(3, Drive.car);
-		Assert.Equal(2, Menu.state);
+		Assert.Equal(Menu.STATE_LEVEL, Menu.state);
 		Assert.Contains("&t=event&ec=Action&ea=Picked%20car&el=Car%20nr.%203&ev=3", Said());
-		Menu.state = 1;
+		Menu.state = Menu.STATE_CAR;
 		Play("click 50 50");
-		Assert.Equal(0, Menu.state);
+		Assert.Equal(Menu.STATE_MAIN, Menu.state);
 	}
 
 	[Fact]
 	public void LevelSelectionLoadsUnlockedLevelsOnly() {
 		PlayerPrefs.SetInt("level3", 1);
-		Menu.state = 2;
+		Menu.state = Menu.STATE_LEVEL;
 		Load("Menu");
 		Assert.Equal(new[] { "1", "Locked", "3" }.Concat(Enumerable.Repeat("Locked", 9)), Engine.drawn.Where(d => d.kind == "button" && d.rect.width == 144).Select(d => d.text));
 		Play("click 650 370");
-		Assert.Equal(2, Menu.state);
+		Assert.Equal(Menu.STATE_LEVEL, Menu.state);
 		Assert.Equal("Menu", Application.loadedLevelName);
 		Play("click 150 180");
 		Assert.Equal("Level1", Application.loadedLevelName);
 		Assert.Equal(1, Drive.level);
-		Menu.state = 2;
+		Menu.state = Menu.STATE_LEVEL;
 		Load("Menu");
 		Play("click 50 50");
-		Assert.Equal(1, Menu.state);
+		Assert.Equal(Menu.STATE_CAR, Menu.state);
 	}
 
 	[Fact]
 	public void EscapeWalksBackThenQuits() {
-		Menu.state = 3;
+		Menu.state = Menu.STATE_LOSE;
 		Load("Menu");
-		foreach (var state in new[] { 2, 1, 0 }) {
+		foreach (var state in new[] { Menu.STATE_LEVEL, Menu.STATE_CAR, Menu.STATE_MAIN }) {
 			Play("key Escape");
 			Assert.Equal(state, Menu.state);
 		}
@@ -99,7 +99,7 @@ public class GameTests {
 		Load("Level1");
 		Play("hold RightArrow 1", "wait 3");
 		Assert.Equal("Menu", Application.loadedLevelName);
-		Assert.Equal(4, Menu.state);
+		Assert.Equal(Menu.STATE_WIN, Menu.state);
 		Assert.Contains("ea=Won&el=Level%20nr.%201&ev=1", Said());
 		Assert.Equal(new[] { "end_you_win_window", "3 seconds", "45" }, Shown.Intersect(new[] { "end_you_win_window", "3 seconds", "45" }));
 		Assert.Equal(1, PlayerPrefs.GetInt("level2", 0));
@@ -107,36 +107,36 @@ public class GameTests {
 		Assert.Equal("Level2", Application.loadedLevelName);
 		Assert.Equal(2, Drive.level);
 		Drive.level = 12;
-		Menu.state = 4;
+		Menu.state = Menu.STATE_WIN;
 		Load("Menu");
 		Play("click 200 330");
 		Assert.Equal("Level12", Application.loadedLevelName);
-		Menu.state = 4;
+		Menu.state = Menu.STATE_WIN;
 		Load("Menu");
 		Play("click 600 330");
 		Assert.Equal("Menu", Application.loadedLevelName);
-		Assert.Equal(2, Menu.state);
+		Assert.Equal(Menu.STATE_LEVEL, Menu.state);
 	}
 
 	[Fact]
 	public void LosingUnlocksNothingAndRetryReloads() {
 		Load("Level1");
 		Play("hold RightArrow 0.3", "wait 16");
-		Assert.Equal(3, Menu.state);
+		Assert.Equal(Menu.STATE_LOSE, Menu.state);
 		Assert.Contains("end_level_failed_window", Shown);
 		Assert.Contains("15", Shown);
 		Assert.Equal(0, PlayerPrefs.GetInt("level2", 0));
 		Play("click 400 330");
 		Assert.Equal("Level1", Application.loadedLevelName);
-		Menu.state = 3;
+		Menu.state = Menu.STATE_LOSE;
 		Load("Menu");
 		Play("click 50 50");
-		Assert.Equal(2, Menu.state);
+		Assert.Equal(Menu.STATE_LEVEL, Menu.state);
 	}
 
 	[Fact]
 	public void EverySecondResultScreenShowsAnAdAfterItsCooldown() {
-		Menu.state = 3;
+		Menu.state = Menu.STATE_LOSE;
 		Load("Menu");
 		Play("wait 0.4");
 		Assert.DoesNotContain("adbuddiz", Said());
@@ -163,7 +163,7 @@ public class GameTests {
 			Load("Level5");
 			Car.transform.position = new Vector3(59.5f, 0, 0);
 			Play("wait 0.1");
-			Assert.Equal(4, Menu.state);
+			Assert.Equal(Menu.STATE_WIN, Menu.state);
 			Assert.Equal(expected, GiftizBinding.giftizButtonState);
 		}
 	}
@@ -175,7 +175,7 @@ public class GameTests {
 		var id = PlayerPrefs.GetString("google-analytics-client-id", "");
 		Assert.NotEqual("", id);
 		Menu.analytics = null;
-		Menu.state = 1;
+		Menu.state = Menu.STATE_CAR;
 		Load("Menu");
 		Play("click 250 170");
 		Assert.Contains("&cid=" + id + "&", Said());
@@ -279,14 +279,14 @@ public class GameTests {
 		Car.GetComponent<Rigidbody>().velocity = new Vector3();
 		Play("wait 0");
 		Assert.Equal("Menu", Application.loadedLevelName);
-		Assert.Equal(3, Menu.state);
+		Assert.Equal(Menu.STATE_LOSE, Menu.state);
 		Assert.Contains("ea=Lost&el=Level%20nr.%201&ev=1", Said());
-		Menu.state = 2;
+		Menu.state = Menu.STATE_LEVEL;
 		Load("Level1");
 		Car.transform.position = new Vector3(0, -13, 0);
 		Play("wait 0");
 		Assert.Equal("Menu", Application.loadedLevelName);
-		Assert.Equal(3, Menu.state);
+		Assert.Equal(Menu.STATE_LOSE, Menu.state);
 	}
 
 	[Fact]
@@ -295,11 +295,11 @@ public class GameTests {
 		Assert.Contains("Play button", Shown);
 		Play("click 50 50");
 		Assert.Equal("Menu", Application.loadedLevelName);
-		Assert.Equal(2, Menu.state);
+		Assert.Equal(Menu.STATE_LEVEL, Menu.state);
 		Load("Level1");
 		Play("key Escape");
 		Assert.Equal("Menu", Application.loadedLevelName);
-		Assert.Equal(2, Menu.state);
+		Assert.Equal(Menu.STATE_LEVEL, Menu.state);
 	}
 
 	[Fact]
